@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class L_Image : MonoBehaviour
+{
+    public int ID;
+    public Image Img;
+
+    void Start()
+    {
+        LanguageController.Instance.OnNewLanguageLoaded.AddListener(Load);
+        Load();
+    }
+
+    private void Load()
+    {
+    }
+}
