@@ -8,6 +8,7 @@ public class AdminView : View
 	public PlayAreaCalibration  CalibrationView;
 	public DepthCallibration    DepthView;
 	public DetectionDebug       DetectView;
+	public DepthDebug           DepthDebugView;
 	public AdvancedPanel        AdvPanel;
 
 	private Point[]     _Corners = new Point[4];
@@ -32,6 +33,7 @@ public class AdminView : View
 	{
 		CalibrationView.SetNewCorners(corners);
 		DetectView.SetNewCorners(corners);
+		DepthDebugView.SetNewCorners(corners);
 	}
 
 	public void SetOffsetNumber(short offset)

@@ -33,8 +33,13 @@ public class DetectionDebug : MonoBehaviour
 
 	public void DrawPlayArea()
 	{
+		DrawPlayArea(corners, I_ViewPort, Drawer);
+	}
+
+	public static void DrawPlayArea(Vector2[] corners, Image viewPort, LineRenderer drawer)
+	{
 		//Get dimensions of the screen in pixels
-	    Vector2 imageDimensions = I_ViewPort.gameObject.GetComponent<RectTransform>().rect.size;
+	    Vector2 imageDimensions = viewPort.gameObject.GetComponent<RectTransform>().rect.size;
 
 		//Add the corners offset by their total position, but split for the unity order
 		List<Vector3> points = new List<Vector3>();
@@ -46,7 +51,7 @@ public class DetectionDebug : MonoBehaviour
 		points.Add(new Vector3(corners[3].x * imageDimensions.x, corners[3].y * imageDimensions.y, 0));
 		points.Add(new Vector3(corners[2].x * imageDimensions.x, corners[2].y * imageDimensions.y, 0));
 		points.Add(new Vector3(corners[0].x * imageDimensions.x, corners[0].y * imageDimensions.y, 0));
-		Drawer.positionCount = points.Count;
-		Drawer.SetPositions(points.ToArray());
+		drawer.positionCount = points.Count;
+		drawer.SetPositions(points.ToArray());
 	}
 }

@@ -14,5 +14,6 @@ public class L_Audio : MonoBehaviour
 
     private void Load()
     {
+        Source.clip = LanguageController.Instance.GetAudio(ID);
     }
 }

@@ -14,5 +14,6 @@ public class L_Image : MonoBehaviour
 
     private void Load()
     {
+        Img.sprite = LanguageController.Instance.GetImage(ID);
     }
 }

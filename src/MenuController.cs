@@ -33,6 +33,7 @@ public class MenuController : MonoBehaviour
     private List<short> _Pins;
 
     public byte  DetectDistance = 250;
+    public byte  DSoftStatus;
     public bool  IsCallibrated  = true;
 
     public WarningPopup _CallibrationWarning;
@@ -382,6 +383,11 @@ public class MenuController : MonoBehaviour
     {
         BnRmanager.BallSizeReceived = true;
         DetectDistance              = dist;
+    }
+
+    public void RecieveDSoftStatus(byte state)
+    {
+        DSoftStatus = state;
     }
 
     public void RecieveOffset(short offset)

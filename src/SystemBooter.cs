@@ -73,9 +73,9 @@ public class SystemBooter
                 }
                 try
                 {
-                    // Sent to the limited broadcast address on UDP port 3; a send failure just
+                    // Sent to the broadcast address (PlayerPrefs BroadcastAddress) on UDP port 3; a send failure just
                     // leaves the result false.
-                    udpClient.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Broadcast, 3));
+                    udpClient.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(PlayerPrefs.GetString("BroadcastAddress", IPAddress.Broadcast.ToString())), 3));
                     sent = true;
                 }
                 catch (Exception)
