@@ -83,9 +83,15 @@ public class LockView : View
         }
     }
 
+    /// <summary>
+    /// Only the admin lock has a way back to the main menu; the user lock has to be passed.
+    /// </summary>
     public void BT_Back_Clicked()
     {
-        MenuController.Instance.ChangeView(this, 0);
+        if (IsAdminLock)
+        {
+            MenuController.Instance.ChangeView(this, 0);
+        }
     }
 
     private void UpdateDisplay()

@@ -193,14 +193,8 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            foreach (Component component in Components)
-            {
-                if (component is T)
-                {
-                    return (T)(object)component;
-                }
-            }
-            return default(T);
+            T[] found = GetComponents<T>();
+            return found.Length > 0 ? found[0] : default(T);
         }
 
         public T[] GetComponents<T>()

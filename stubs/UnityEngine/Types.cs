@@ -138,6 +138,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private const string FileName = "PlayerPrefs.txt";
+        private static readonly object Lock = new object();
         private static Dictionary<string, string> _Values;
 
         private static Dictionary<string, string> Values
@@ -165,7 +166,7 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue)
         {
-            lock (FileName)
+            lock (Lock)
             {
                 string value;
                 return Values.TryGetValue(key, out value) ? value : defaultValue;
@@ -174,7 +175,7 @@ namespace UnityEngine
 
         public static void SetString(string key, string value)
         {
-            lock (FileName)
+            lock (Lock)
             {
                 Values[key] = value;
             }
@@ -193,7 +194,7 @@ namespace UnityEngine
 
         public static void Save()
         {
-            lock (FileName)
+            lock (Lock)
             {
                 List<string> lines = new List<string>();
                 foreach (KeyValuePair<string, string> pair in Values)
