@@ -116,9 +116,7 @@ public class JobTests
     {
         using (Tablet t = new Tablet())
         {
-            t.Pin("LockView", "1111");
-            t.Tap("100 Clicked", "101 Clicked");
-            t.Until(() => t.Shows("SettingName2: Time"));
+            t.OpenFootball();
             Assert.True(t.Shows("GameIcon: [Icon2]") && t.Shows("SettingValue1: Normal") && !t.Active("SettingRow3"));
             t.Tap("SettingRow1 BT_ChangeSetting_Clicked");
             Assert.True(t.Shows("Easy: Easy") && t.Shows("Hard: Hard"));

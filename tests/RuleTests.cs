@@ -59,9 +59,7 @@ public class RuleTests
     {
         using (Tablet t = new Tablet())
         {
-            t.Pin("LockView", "1111");
-            t.Tap("100 Clicked", "101 Clicked");
-            t.Until(() => t.Shows("SettingName2: Time"));
+            t.OpenFootball();
             t.Controller.ReceiveGameSettings("#A$1$list$1$2#B$x$list$x$y$z#C$on$toggle$on$off#D$0$list$0");
             t.Tap("SettingRow2 BT_ChangeSetting_Clicked");
             Assert.True(t.Shows("SettingName3: C") && t.Shows("SettingValue2: x"));

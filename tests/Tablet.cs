@@ -100,6 +100,14 @@ public sealed class Tablet : IDisposable
         Tap("AdminView ChangePanel " + panel);
     }
 
+    /// <summary>Logs in as a user and opens the game Football (101) with its settings.</summary>
+    public void OpenFootball()
+    {
+        Pin("LockView", "1111");
+        Tap("100 Clicked", "101 Clicked");
+        Until(() => Shows("SettingName2: Time"));
+    }
+
     public bool Shows(string line)
     {
         return ("\n" + Screen).Contains("\n" + line + "\n");
