@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -38,9 +39,9 @@ namespace UnityEngine
         {
             Dictionary<object, object> clones = new Dictionary<object, object>();
             GameObject clone = original.CloneTree(clones);
-            foreach (object copy in clones.Values)
+            foreach (Component copy in clones.Values.OfType<Component>())
             {
-                for (Type type = copy.GetType(); type != typeof(Component) && copy is Component; type = type.BaseType)
+                for (Type type = copy.GetType(); type != typeof(Component); type = type.BaseType)
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
