@@ -272,7 +272,7 @@ public class JobTests
     }
 
     [Fact]
-    public void The_loading_screen_fades_its_parts_in_turn_and_hides_after_its_time_or_on_stop()
+    public void The_loading_screen_fades_its_parts_in_turn_on_each_show_and_hides_after_its_time_or_on_stop()
     {
         using (Tablet t = new Tablet())
         {
@@ -288,6 +288,8 @@ public class JobTests
             t.Until(() => !t.Active("LoadingView"));
             Assert.InRange(clock.Elapsed.TotalSeconds, 1, 2);
             t.Controller._LoadingScreen.Begin(-1);
+            t.Until(() => last.color.a > 0);
+            Assert.True(first.color.a > last.color.a);
             t.Tap("MenuController StopLoading");
             Assert.False(t.Active("LoadingView"));
         }

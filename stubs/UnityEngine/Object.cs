@@ -118,31 +118,61 @@ namespace UnityEngine
 
         /// <summary>
         /// Brings this object and its children to the state their flags and parents give, calling
-        /// Awake, OnEnable and OnDisable on the ones that change.
+        /// Awake, OnEnable and OnDisable on the ones that change. As in the engine, an activated
+        /// subtree is first marked active as a whole, and Awake and OnEnable run after, parent before
+        /// children; OnDisable runs as it goes.
         /// </summary>
         internal void UpdateHierarchy()
+        {
+            List<GameObject> activated = new List<GameObject>();
+            UpdateHierarchy(activated);
+            foreach (GameObject gameObject in activated)
+            {
+                foreach (Component component in gameObject.Components.ToArray())
+                {
+                    MonoBehaviour behaviour = component as MonoBehaviour;
+                    if (!gameObject.ActiveInHierarchy)
+                    {
+                        break;
+                    }
+                    if (behaviour != null)
+                    {
+                        behaviour.ActiveChanged(true);
+                    }
+                }
+            }
+        }
+
+        private void UpdateHierarchy(List<GameObject> activated)
         {
             Transform parent = transform.parent;
             bool active = _ActiveSelf && !Destroyed && (parent == null || parent.gameObject.ActiveInHierarchy);
             if (active != ActiveInHierarchy)
             {
                 ActiveInHierarchy = active;
-                foreach (Component component in Components.ToArray())
+                if (active)
                 {
-                    MonoBehaviour behaviour = component as MonoBehaviour;
-                    if (behaviour != null)
+                    activated.Add(this);
+                }
+                else
+                {
+                    foreach (Component component in Components.ToArray())
                     {
-                        behaviour.ActiveChanged(active);
-                    }
-                    if (ActiveInHierarchy != active)
-                    {
-                        return;
+                        MonoBehaviour behaviour = component as MonoBehaviour;
+                        if (behaviour != null)
+                        {
+                            behaviour.ActiveChanged(false);
+                        }
+                        if (ActiveInHierarchy)
+                        {
+                            return;
+                        }
                     }
                 }
             }
             foreach (Transform child in transform.Children.ToArray())
             {
-                child.gameObject.UpdateHierarchy();
+                child.gameObject.UpdateHierarchy(activated);
             }
         }
 
