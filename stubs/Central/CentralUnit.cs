@@ -67,7 +67,7 @@ public class CentralUnit
 
     public string Settings(short gameId)
     {
-        lock (_lock) return _settings.TryGetValue(gameId, out string s) ? s : "";
+        lock (_lock) return _settings.GetValueOrDefault(gameId, "");
     }
 
     public void Start()
@@ -298,7 +298,7 @@ public class CentralUnit
             case 34: Log("34 beamer input " + (flag ? "hdmi1" : "hdmi2")); r.Add(stopLoading); break;
             case 35:
                 Log("35 get game settings " + value);
-                r.Add(Msg(State.newMenuSettingsData, Encoding.ASCII.GetBytes(_settings.GetValueOrDefault(value, ""))));
+                r.Add(Msg(State.newMenuSettingsData, Encoding.ASCII.GetBytes(Settings(value))));
                 break;
             case 36: Log("36 calibration aid"); break;
         }

@@ -128,17 +128,13 @@ namespace UnityEngine
             UpdateHierarchy(activated);
             foreach (GameObject gameObject in activated)
             {
-                foreach (Component component in gameObject.Components.ToArray())
+                foreach (MonoBehaviour behaviour in gameObject.Components.OfType<MonoBehaviour>().ToArray())
                 {
-                    MonoBehaviour behaviour = component as MonoBehaviour;
                     if (!gameObject.ActiveInHierarchy)
                     {
                         break;
                     }
-                    if (behaviour != null)
-                    {
-                        behaviour.ActiveChanged(true);
-                    }
+                    behaviour.ActiveChanged(true);
                 }
             }
         }
@@ -156,13 +152,9 @@ namespace UnityEngine
                 }
                 else
                 {
-                    foreach (Component component in Components.ToArray())
+                    foreach (MonoBehaviour behaviour in Components.OfType<MonoBehaviour>().ToArray())
                     {
-                        MonoBehaviour behaviour = component as MonoBehaviour;
-                        if (behaviour != null)
-                        {
-                            behaviour.ActiveChanged(false);
-                        }
+                        behaviour.ActiveChanged(false);
                         if (ActiveInHierarchy)
                         {
                             return;
@@ -534,13 +526,7 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (Component component in gameObject.Components)
-            {
-                if (component is MonoBehaviour)
-                {
-                    behaviours.Add((MonoBehaviour)component);
-                }
-            }
+            behaviours.AddRange(gameObject.Components.OfType<MonoBehaviour>());
             foreach (Transform child in gameObject.transform.Children)
             {
                 Collect(child.gameObject, behaviours);
