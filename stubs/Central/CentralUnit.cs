@@ -137,7 +137,8 @@ public class CentralUnit
                 if (d.Length > 0 && d[0] == 24) udp.Send(new byte[] { 24 }, 1, from);
             }
             catch (SocketException) { if (_stopped) return; }
-            catch (ObjectDisposedException) { return; }
+            // Closed by Stop: disposed, or with its socket already dropped (a null reference).
+            catch (Exception) { return; }
         }
     }
 
