@@ -110,9 +110,12 @@ class CentralGateway
             AsyncSocketStateContainer state = new AsyncSocketStateContainer();
             _Central.Client.BeginReceive(state.Buffer, 0, state.Buffer.Length, 0, new AsyncCallback(RecieveMessage), state);
 
-            if(_Queue.Count > 0)
+            lock (_Queue)
             {
-                SendMessage(_Queue.Dequeue());
+                if(_Queue.Count > 0)
+                {
+                    SendMessage(_Queue.Dequeue());
+                }
             }
 
             MenuController.RunMethodOnMainThread(() =>
@@ -418,13 +421,16 @@ class CentralGateway
 
     private void SendMessage(byte[] data)
     {
-        if (IsSending)
+        lock (_Queue)
         {
-            _Queue.Enqueue(data);
-            return;
-        }
+            if (IsSending)
+            {
+                _Queue.Enqueue(data);
+                return;
+            }
 
-        IsSending = true;
+            IsSending = true;
+        }
 
         try
         {
@@ -438,12 +444,19 @@ class CentralGateway
             {
                 LostConnection();
             }
+            else if (!_HaveConnected)
+            {
+                // Not connected yet: ConnectedToCentral sends what waits here.
+                lock (_Queue)
+                {
+                    _Queue.Enqueue(data);
+                }
+            }
         }
     }
 
     private void DoneSending(System.IAsyncResult ar)
     {
-        IsSending = false;
         try
         {
             _Central.Client.EndSend(ar);
@@ -456,6 +469,7 @@ class CentralGateway
         {
             lock (_Queue)
             {
+                IsSending = false;
                 if (_Queue.Count > 0)
                 {
                     SendMessage(_Queue.Dequeue());
