@@ -15,6 +15,7 @@ class CentralGateway
     private TcpClient _Central;
 
     private Queue<byte[]> _Queue = new Queue<byte[]>();
+    private List<byte> _Incomplete = new List<byte>();
     private byte _MaxConnectionAttempts = 5;
     private byte _ConnectionAttempts;
     private bool _HaveConnected;
@@ -107,6 +108,7 @@ class CentralGateway
             _Central.EndConnect(result);
             _HaveConnected = true;
             _ConnectionAttempts = 0;
+            _Incomplete.Clear();
             AsyncSocketStateContainer state = new AsyncSocketStateContainer();
             _Central.Client.BeginReceive(state.Buffer, 0, state.Buffer.Length, 0, new AsyncCallback(RecieveMessage), state);
 
@@ -506,7 +508,13 @@ class CentralGateway
         //Check if central lost connection
 
         if (NumOfBytes > 0)
-            ProcessMessage(state.Buffer, NumOfBytes);
+        {
+            // A message cut off at the end of the last read is completed by this one.
+            _Incomplete.AddRange(new ArraySegment<byte>(state.Buffer, 0, NumOfBytes));
+            byte[] received = _Incomplete.ToArray();
+            _Incomplete.Clear();
+            ProcessMessage(received, received.Length);
+        }
         else if (_Central.Connected)
         {
             LogIssue("Local Gui recieved empty message from central.");
@@ -526,6 +534,12 @@ class CentralGateway
         if (needed >= 0 && payload.Count >= needed)
         {
             return true;
+        }
+        if (needed >= 0)
+        {
+            // Kept until the rest of the message arrives with the next read.
+            _Incomplete.AddRange(payload);
+            return false;
         }
         LogIssue("Local Gui recieved incomplete message from central.");
         return false;

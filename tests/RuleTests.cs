@@ -25,15 +25,18 @@ public class RuleTests
     }
 
     [Fact]
-    public void Two_replies_in_one_read_are_both_handled_and_an_incomplete_one_is_reported()
+    public void Two_replies_in_one_read_are_both_handled_and_one_cut_over_two_reads_is_joined()
     {
         using (Tablet t = new Tablet())
         {
             t.Central.Send(new byte[] { 7, 1, 12, 150 });
             t.Until(() => t.Controller.IsCallibrated && t.Controller.DetectDistance == 150);
-            t.Central.Send(new byte[] { 12 });
-            t.Until(() => t.Got("6 issue"));
-            Assert.Equal(150, t.Controller.DetectDistance);
+            // A ball size, then the first part of a menu structure holding a game 300 (icon 4).
+            t.Central.Send(new byte[] { 12, 190, 2, 5, 0, 1, 4 });
+            t.Until(() => t.Controller.DetectDistance == 190);
+            t.Central.Send(new byte[] { 44, 1, 0 });
+            t.Until(() => t.Controller.GetMenuRoot().GetEntry(0).GetPath() == "300");
+            Assert.False(t.Got("6 issue"));
         }
     }
 
