@@ -99,9 +99,9 @@ public class ScalingGridLayout : MonoBehaviour
 		for (int i = 0; i < items.Count; i++)
 		{
 		    RectTransform item = items[i].GetComponent<RectTransform>();
-            item.anchorMin = new Vector2(edgeSpacing + i * (width + spacing),
+            item.anchorMin = new Vector2(minLaneAnchors.x + edgeSpacing + i * (width + spacing),
                 (maxLaneAnchors.y - minLaneAnchors.y - height)/2+minLaneAnchors.y);
-            item.anchorMax = new Vector2(edgeSpacing + i * (width + spacing) + width,
+            item.anchorMax = new Vector2(minLaneAnchors.x + edgeSpacing + i * (width + spacing) + width,
                 maxLaneAnchors.y-(maxLaneAnchors.y - minLaneAnchors.y - height) / 2);
 		    item.offsetMin = new Vector2( 0,0);
 		    item.offsetMax = new Vector2( 0,0);

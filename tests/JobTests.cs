@@ -96,6 +96,8 @@ public class JobTests
             ScalingGridLayout grid = t.Controller._MainMenuView.Grid;
             Assert.Equal(new[] { "100", "200", "300" }, grid.Items.Select(item => item.name));
             Assert.All(grid.Items, item => Assert.Same(grid.transform, item.transform.parent));
+            RectTransform first = grid.Items[0].GetComponent<RectTransform>(), last = grid.Items[2].GetComponent<RectTransform>();
+            Assert.Equal(first.anchorMin.x - grid.MinAnchors.x, grid.MaxAnchors.x - last.anchorMax.x, 3);
             Assert.True(t.Shows("200: [Icon4]"));
             t.Tap("200 Clicked", "210 Clicked");
             Assert.Equal(new[] { "211" }, grid.Items.Select(item => item.name));
