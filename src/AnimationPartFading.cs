@@ -24,7 +24,7 @@ public class AnimationPartFading : MonoBehaviour, I_AnimationPart
 
     public IEnumerator FadeIn()
     {
-        while (MyImage.color.a != 1)
+        while (MyImage.color.a < 1)
         {
             Color newColor = MyImage.color;
             newColor.a += Time.deltaTime / _AnimationTime;

@@ -96,5 +96,6 @@ public class LoadingAnimation : MonoBehaviour
             }
         }
         _TimeElapsed = 0;
+        _LastActivatedIndex = -1;
     }
 }
