@@ -34,7 +34,7 @@ public class SystemBooter
         if (IsCoupled())
         {
             string mac = PlayerPrefs.GetString("ServerMac", string.Empty);
-            UdpClient udpClient = new UdpClient();
+            using UdpClient udpClient = new UdpClient();
             // Wake packet layout: 6 bytes of 0xFF, then the 6-byte address repeated 16 times, 6 +
             // 96 = 102 bytes.
             byte[] datagram = new byte[102];
@@ -82,7 +82,6 @@ public class SystemBooter
                 {
                 }
             }
-            udpClient.Dispose();
         }
         return sent;
     }
