@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.CodeDom.Compiler;
 using UnityEngine;
 using UnityEngine.UI;
 

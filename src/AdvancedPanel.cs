@@ -55,7 +55,7 @@ public class AdvancedPanel : MonoBehaviour
             // remaining PINs fill the displays in order, and any extra displays are left blank.
             if (index < pins.Count-2)
             {
-                display.text = (pins[2 + index]).ToString();
+                display.text = pins[2 + index].ToString();
             }
             index++;
         }

@@ -153,7 +153,7 @@ class CentralGateway
     public void ResetDepth()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)1);
+        msg.Add(1);
         RequestedCallibration = true;
         SendMessage(msg.ToArray());
     }
@@ -161,14 +161,14 @@ class CentralGateway
     public void GetPlayAreaCorners()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)2);
+        msg.Add(2);
         SendMessage(msg.ToArray());
     }
 
     public void SetSettings(byte filter, byte minSize)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)3);
+        msg.Add(3);
         msg.Add(filter);
         msg.Add(minSize);
         SendMessage(msg.ToArray());
@@ -177,11 +177,11 @@ class CentralGateway
     public void Callibrate(List<Vector2> corners)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)4);
+        msg.Add(4);
         foreach(Vector2 corner in corners)
         {
-            msg.AddRange(BitConverter.GetBytes((corner.x)));
-            msg.AddRange(BitConverter.GetBytes(1-(corner.y)));
+            msg.AddRange(BitConverter.GetBytes(corner.x));
+            msg.AddRange(BitConverter.GetBytes(1 - corner.y));
         }
         SendMessage(msg.ToArray());
     }
@@ -189,178 +189,178 @@ class CentralGateway
     public void LogIssue(string issue)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)6);
+        msg.Add(6);
         SendMessage(msg.ToArray());
     }
 
     public void GetPINs()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)7);
+        msg.Add(7);
         SendMessage(msg.ToArray());
     }
 
     public void ClearUserPINs()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)8);
+        msg.Add(8);
         SendMessage(msg.ToArray());
     }
 
     public void RemovePIN(short pin)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)9);
-        msg.AddRange(System.BitConverter.GetBytes(pin));
+        msg.Add(9);
+        msg.AddRange(BitConverter.GetBytes(pin));
         SendMessage(msg.ToArray());
     }
 
     public void AddPIN(short pin)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)10);
-        msg.AddRange(System.BitConverter.GetBytes(pin));
+        msg.Add(10);
+        msg.AddRange(BitConverter.GetBytes(pin));
         SendMessage(msg.ToArray());
     }
 
     public void StopCurrentGame()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)11);
+        msg.Add(11);
         SendMessage(msg.ToArray());
     }
 
     public void CheckSystemStatus()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)12);
+        msg.Add(12);
         SendMessage(msg.ToArray());
     }
 
     public void BeamerKeyStone(bool up)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)13);
-        msg.AddRange(System.BitConverter.GetBytes(up));
+        msg.Add(13);
+        msg.AddRange(BitConverter.GetBytes(up));
         SendMessage(msg.ToArray());
     }
 
     public void BeamerFocus(bool up)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)14);
-        msg.AddRange(System.BitConverter.GetBytes(up));
+        msg.Add(14);
+        msg.AddRange(BitConverter.GetBytes(up));
         SendMessage(msg.ToArray());
     }
 
     public void BeamerZoom(bool zoomIn)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)15);
-        msg.AddRange(System.BitConverter.GetBytes(zoomIn));
+        msg.Add(15);
+        msg.AddRange(BitConverter.GetBytes(zoomIn));
         SendMessage(msg.ToArray());
     }
 
     public void GetMenuStructure()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)16);
+        msg.Add(16);
         SendMessage(msg.ToArray());
     }
 
     public void BootGame(string path)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)17);
-        msg.AddRange(BitConverter.GetBytes(System.Int16.Parse(path)));
+        msg.Add(17);
+        msg.AddRange(BitConverter.GetBytes(Int16.Parse(path)));
         SendMessage(msg.ToArray());
     }
 
     public void BeamerVolume(bool VolUp)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)18);
-        msg.AddRange(System.BitConverter.GetBytes(VolUp));
+        msg.Add(18);
+        msg.AddRange(BitConverter.GetBytes(VolUp));
         SendMessage(msg.ToArray());
     }
 
     public void GetPlayAreaStatus()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)19);
+        msg.Add(19);
         SendMessage(msg.ToArray());
     }
 
     public void RebootSystem()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)20);
+        msg.Add(20);
         SendMessage(msg.ToArray());
     }
 
     public void ShutdownSystem()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)21);
+        msg.Add(21);
         SendMessage(msg.ToArray());
     }
 
     public void GetMacAddressForCoupling()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)22);
+        msg.Add(22);
         SendMessage(msg.ToArray());
     }
 
     public void BeamerPowerQuery()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)23);
+        msg.Add(23);
         SendMessage(msg.ToArray());
     }
 
     public void BeamerPower(bool on)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)24);
-        msg.AddRange(System.BitConverter.GetBytes(on));
+        msg.Add(24);
+        msg.AddRange(BitConverter.GetBytes(on));
         SendMessage(msg.ToArray());
     }
 
     public void GetDetectionDistance()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)25);
+        msg.Add(25);
         SendMessage(msg.ToArray());
     }
 
     public void SetDetectionDistance(short distance)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)26);
-        msg.AddRange(System.BitConverter.GetBytes(distance));
+        msg.Add(26);
+        msg.AddRange(BitConverter.GetBytes(distance));
         SendMessage(msg.ToArray());
     }
 
     public void GetDetectionOffset()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)27);
+        msg.Add(27);
         SendMessage(msg.ToArray());
     }
 
     public void SetDetectionOffset(short offset)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)28);
-        msg.AddRange(System.BitConverter.GetBytes(offset));
+        msg.Add(28);
+        msg.AddRange(BitConverter.GetBytes(offset));
         SendMessage(msg.ToArray());
     }
 
     public void SetLanguage(string code)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)29);
+        msg.Add(29);
         msg.AddRange(System.Text.Encoding.ASCII.GetBytes(code));
         SendMessage(msg.ToArray());
     }
@@ -368,7 +368,7 @@ class CentralGateway
     public void SetHalfsize(byte halfsize)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)30);
+        msg.Add(30);
         msg.Add(halfsize);
         SendMessage(msg.ToArray());
     }
@@ -376,14 +376,14 @@ class CentralGateway
     public void GetDSoftState()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)31);
+        msg.Add(31);
         SendMessage(msg.ToArray());
     }
 
     public void SetDSoftState(byte state)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)32);
+        msg.Add(32);
         msg.Add(state);
         SendMessage(msg.ToArray());
     }
@@ -391,8 +391,8 @@ class CentralGateway
     public void SendGameSettings(string path, string settingData)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)33);
-        msg.AddRange(BitConverter.GetBytes(System.Int16.Parse(path)));
+        msg.Add(33);
+        msg.AddRange(BitConverter.GetBytes(Int16.Parse(path)));
         msg.AddRange(System.Text.Encoding.ASCII.GetBytes(settingData));
         SendMessage(msg.ToArray());
     }
@@ -400,16 +400,16 @@ class CentralGateway
     public void SetBeamerInput(bool isHDMI1)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)34);
-        msg.AddRange(System.BitConverter.GetBytes(isHDMI1));
+        msg.Add(34);
+        msg.AddRange(BitConverter.GetBytes(isHDMI1));
         SendMessage(msg.ToArray());
     }
 
     public void GetGameSettings(string path)
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)35);
-        msg.AddRange(BitConverter.GetBytes(System.Int16.Parse(path)));
+        msg.Add(35);
+        msg.AddRange(BitConverter.GetBytes(Int16.Parse(path)));
         SendMessage(msg.ToArray());
 
     }
@@ -417,7 +417,7 @@ class CentralGateway
     public void BootCallibrationAid()
     {
         List<byte> msg = new List<byte>();
-        msg.Add((byte)36);
+        msg.Add(36);
         SendMessage(msg.ToArray());
     }
 
@@ -457,7 +457,7 @@ class CentralGateway
         }
     }
 
-    private void DoneSending(System.IAsyncResult ar)
+    private void DoneSending(IAsyncResult ar)
     {
         try
         {
@@ -480,7 +480,7 @@ class CentralGateway
         }       
     }
 
-    void RecieveMessage(System.IAsyncResult result)
+    void RecieveMessage(IAsyncResult result)
     {
         AsyncSocketStateContainer state = (AsyncSocketStateContainer)result.AsyncState;
 

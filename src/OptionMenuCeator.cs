@@ -27,7 +27,7 @@ public class OptionMenuCeator : MonoBehaviour
 	private void _CreateOptionMenu(String[] options, Vector2 location, Action<String> choiceCallback)
 	{
 		// The popup is parented to the game view, so it is hidden along with that view.
-		GameObject menu = (GameObject)Instantiate(MenuBase,
+		GameObject menu = Instantiate(MenuBase,
 		                            new Vector3(location.x, location.y, 0),
 		                            Quaternion.identity,
 		                            MenuController.Instance._GameView.gameObject.transform);

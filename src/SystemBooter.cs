@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class SystemBooter
             byte[] datagram = new byte[102];
             for (int index = 0; index <= 5; ++index)
                 datagram[index] = byte.MaxValue;
-            string[] macParts = (string[])null;
+            string[] macParts;
             // Accepts "AA-BB-CC-DD-EE-FF", "AA:BB:CC:DD:EE:FF" or plain "AABBCCDDEEFF"; the plain
             // form needs at least 12 characters or Substring throws.
             if (mac.Contains("-"))
@@ -51,7 +52,7 @@ public class SystemBooter
             }
             else
             {
-                var partList = new System.Collections.Generic.List<string>();
+                var partList = new List<string>();
                 for (int index = 0; index <= 5; ++index)
                 {
                     partList.Add(mac.Substring(index * 2, 2));
