@@ -766,8 +766,7 @@ class CentralGateway
 
         if (recievedBytes > count)
         {
-            List<byte> dataConverter = new List<byte>(payload);
-            ProcessMessage(dataConverter.GetRange(count, recievedBytes - count).ToArray(), recievedBytes - count);
+            ProcessMessage(payload.GetRange(count, recievedBytes - count).ToArray(), recievedBytes - count);
         }
     }
 }

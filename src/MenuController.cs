@@ -165,9 +165,9 @@ public class MenuController : MonoBehaviour
 
     public void ShowGameOptions(string path, byte iconID)
     {
-        // Index 0 is the main menu and 3 is the game view. The view is switched before PathOfGame
-        // is set, so GameView.OnEnable runs first.
-        ChangeView(_Views[0], 3);
+        // View 3 is the game view. The view is switched before PathOfGame is set, so
+        // GameView.OnEnable runs first.
+        ChangeView(_MainMenuView, 3);
         _GameView.PathOfGame = path;
         _GameView.Icon.sprite = Instance.TH.ButtonIcons[iconID];
         _Central.GetGameSettings(path);
