@@ -276,11 +276,11 @@ class CentralGateway
         SendMessage(msg.ToArray());
     }
 
-    public void BeamerVolume(bool VolUp)
+    public void BeamerVolume(bool up)
     {
         List<byte> msg = new List<byte>();
         msg.Add(18);
-        msg.AddRange(BitConverter.GetBytes(VolUp));
+        msg.AddRange(BitConverter.GetBytes(up));
         SendMessage(msg.ToArray());
     }
 

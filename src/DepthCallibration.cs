@@ -21,9 +21,9 @@ public class DepthCallibration : MonoBehaviour
 		T_offset.text = _Offset.ToString();
 	}
 
-	public void ChangeOffset(bool upOrDown)
+	public void ChangeOffset(bool up)
 	{
-		if (upOrDown)
+		if (up)
 		{
 			// The value is sent right away and is only displayed once the central replies. Wraps
 			// at the limits of short.

@@ -34,8 +34,8 @@ public class GameView : View
 			for (int i = 0; i < SettingButtons.Length && i < optionData.Length; i++)
 			{
 				SettingButtons[i].SetActive(true);
-				List<string> betterData = new List<string> (optionData [i].Split ('$'));
-				SettingButtons [i].GetComponent <GameOptionButton> ().Setup (betterData [0], betterData [1], betterData.GetRange(3,betterData.Count-3).ToArray());
+				List<string> fields = new List<string> (optionData [i].Split ('$'));
+				SettingButtons [i].GetComponent <GameOptionButton> ().Setup (fields [0], fields [1], fields.GetRange(3,fields.Count-3).ToArray());
 			}
 		} 
 		else
