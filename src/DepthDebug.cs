@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,17 +29,6 @@ public class DepthDebug : MonoBehaviour
 
     public void DrawPlayArea()
     {
-        Vector2 ViewPortSize = I_ViewPort.gameObject.GetComponent<RectTransform>().rect.size;
-
-        List<Vector3> pos = new List<Vector3>();
-
-        pos.Add(new Vector3(corners[0].x * ViewPortSize.x, corners[0].y * ViewPortSize.y, 0));
-        pos.Add(new Vector3(corners[1].x * ViewPortSize.x, corners[1].y * ViewPortSize.y, 0));
-        pos.Add(new Vector3(corners[3].x * ViewPortSize.x, corners[3].y * ViewPortSize.y, 0));
-        pos.Add(new Vector3(corners[2].x * ViewPortSize.x, corners[2].y * ViewPortSize.y, 0));
-        pos.Add(new Vector3(corners[0].x * ViewPortSize.x, corners[0].y * ViewPortSize.y, 0));
-
-        Drawer.positionCount = pos.Count;
-        Drawer.SetPositions(pos.ToArray());
+        DetectionDebug.DrawPlayArea(corners, I_ViewPort, Drawer);
     }
 }
