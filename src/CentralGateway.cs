@@ -80,7 +80,7 @@ class CentralGateway
 
         try
         {
-            client.Send(sendBytes, 1, new IPEndPoint(IPAddress.Parse(PlayerPrefs.GetString("BroadcastAddress", IPAddress.Broadcast.ToString())), 2235));
+            client.Send(sendBytes, 1, new IPEndPoint(SystemBooter.BroadcastAddress(), 2235));
 
             Byte[] responseBytes = client.Receive(ref incomingMessageIPEndPoint);
 

@@ -29,6 +29,15 @@ public class SystemBooter
         PlayerPrefs.Save();
     }
 
+    /// <summary>
+    /// Where the wake packet and the search for the central go: PlayerPrefs BroadcastAddress, by
+    /// default the broadcast address.
+    /// </summary>
+    public static IPAddress BroadcastAddress()
+    {
+        return IPAddress.Parse(PlayerPrefs.GetString("BroadcastAddress", IPAddress.Broadcast.ToString()));
+    }
+
     public static bool BootDaltabexSystem()
     {
         bool sent = false;
@@ -74,9 +83,9 @@ public class SystemBooter
                 }
                 try
                 {
-                    // Sent to the broadcast address (PlayerPrefs BroadcastAddress) on UDP port 3; a send failure just
+                    // Sent to the broadcast address on UDP port 3; a send failure just
                     // leaves the result false.
-                    udpClient.Send(datagram, datagram.Length, new IPEndPoint(IPAddress.Parse(PlayerPrefs.GetString("BroadcastAddress", IPAddress.Broadcast.ToString())), 3));
+                    udpClient.Send(datagram, datagram.Length, new IPEndPoint(BroadcastAddress(), 3));
                     sent = true;
                 }
                 catch (Exception)
